@@ -45,8 +45,8 @@ namespace BRAVEBEX.Functions
             {
                 for (int j = 0; j < newSizeY; j++)
                 {
-                    // Source pixel (j, i) goes to (newSizeX-1-i, newSizeY-1-j).
-                    rotatedTexture.SetPixel(newSizeX - i - 1, newSizeY - j - 1, texture2D.GetPixel(j, i));
+                    // Source pixel (j, i) goes to (i, newSizeY-1-j).
+                    rotatedTexture.SetPixel(i, newSizeY - j - 1, texture2D.GetPixel(j, i));
                 }
             }
             rotatedTexture.Apply();
@@ -61,8 +61,8 @@ namespace BRAVEBEX.Functions
             {
                 for (int j = 0; j < newSizeY; j++)
                 {
-                    // Source pixel (j, i) goes to (i, j).
-                    rotatedTexture.SetPixel(i, j, texture2D.GetPixel(j, i));
+                    // Source pixel (j, i) goes to (newSizeX-1-i, j).
+                    rotatedTexture.SetPixel(newSizeX - i - 1, j, texture2D.GetPixel(j, i));
                 }
             }
             rotatedTexture.Apply();
