@@ -408,8 +408,6 @@ namespace BRAVEBEX.Functions
             spriteRender.enabled = true;
             Texture2D tex = spriteRender.sprite.ToTexture(spriteRender.sprite.textureRect);
 
-            // Grayscale and None have no case here, so both fall to the error log and leave the
-            // material unchanged.
             switch (_optFilter)
             {
                 case OptionsFilter.Sobel:
@@ -430,6 +428,10 @@ namespace BRAVEBEX.Functions
                     spriteRender.material.mainTexture = TextureFilter.Threshold(tex, 0.5f);                        //Limite
                     break;
 
+                case OptionsFilter.Grayscale:
+                    spriteRender.material.mainTexture = TextureFilter.Grayscale(tex);                              //Tons de cinza
+                    break;
+
                 case OptionsFilter.Sepia:
                     spriteRender.material.mainTexture = TextureFilter.Sepia(tex);                                  //Vintage
                     break;
@@ -437,7 +439,8 @@ namespace BRAVEBEX.Functions
                 case OptionsFilter.Saturation:
                     spriteRender.material.mainTexture = TextureFilter.ContrasteSaturationBrightness(tex, contrast, saturation, brightness);   //Saturacao
                     break;
-
+                case OptionsFilter.None:
+                    break;
                 default:
                     Debug.LogError("Unrecognized Option");
                     break;
