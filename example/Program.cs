@@ -14,8 +14,9 @@ if (args.Length != 1)
 string outDir = Directory.CreateDirectory(args[0]).FullName;
 string Out(string name)
 {
-    Console.WriteLine(Path.Combine(outDir, name));
-    return Path.Combine(outDir, name);
+    string path = Path.Combine(outDir, name);
+    Console.WriteLine(path);
+    return path;
 }
 
 // A 32x32 picture: a sky-blue background, a white square outline from 8 to 23, red inside it,

@@ -61,8 +61,8 @@ namespace BRAVEBEX.Functions.Tests
             string png = Path.GetTempFileName(), jpg = Path.GetTempFileName();
             texture.SaveToPNG(png);
             texture.SaveToJPG(jpg);
-            Assert.Equal((5, 3), (Decode(png).Width, Decode(png).Height));
-            Assert.Equal((5, 3), (Decode(jpg).Width, Decode(jpg).Height));
+            foreach (ImageResult image in new[] { Decode(png), Decode(jpg) })
+                Assert.Equal((5, 3), (image.Width, image.Height));
         }
 
         [Fact]
