@@ -284,9 +284,9 @@ namespace BRAVEBEX.Functions
 
         public static Texture2D ToTexture(this Sprite sprite)
         {
-            // A sprite as wide as its texture is taken to cover the whole texture, so that texture
-            // itself is returned rather than a copy.
-            if (sprite.rect.width != sprite.texture.width)
+            // A sprite as large as its texture covers the whole texture, so that texture itself is
+            // returned rather than a copy.
+            if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
             {
                 Texture2D newTex = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
                 // textureRect gives the pixels inside the packed texture. The new texture is sized
@@ -305,14 +305,13 @@ namespace BRAVEBEX.Functions
         }
         public static Texture2D ToTexture(this Sprite sprite, Rect textureRect)
         {
-            if (sprite.rect.width != sprite.texture.width)
+            if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
             {
                 Texture2D newTex = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
-                // This reads from sprite.rect, not from the textureRect argument.
-                Color[] newColors = sprite.texture.GetPixels((int)sprite.rect.x,
-                    (int)sprite.rect.y,
-                    (int)sprite.rect.width,
-                    (int)sprite.rect.height);
+                Color[] newColors = sprite.texture.GetPixels((int)textureRect.x,
+                    (int)textureRect.y,
+                    (int)textureRect.width,
+                    (int)textureRect.height);
                 newTex.SetPixels(newColors);
                 newTex.Apply();
 

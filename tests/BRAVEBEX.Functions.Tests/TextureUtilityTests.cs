@@ -110,7 +110,7 @@ namespace BRAVEBEX.Functions.Tests
         }
 
         [Fact]
-        public void ToTextureCutsANarrowSpriteOutAndReturnsAFullWidthOneAsIs()
+        public void ToTextureCutsASpriteOutAndReturnsAWholeTextureOneAsIs()
         {
             Texture2D sheet = Filled(4, 2, White);
             sheet.SetPixel(2, 1, Red);
@@ -119,8 +119,13 @@ namespace BRAVEBEX.Functions.Tests
             Assert.Equal((2, 1), (cut.width, cut.height));
             Assert.Equal(new[] { Red, White }, cut.GetPixels());
             Assert.Equal(cut.GetPixels(), narrow.ToTexture(narrow.textureRect).GetPixels());
+            Assert.Equal(new[] { White, Red }, narrow.ToTexture(new Rect(1, 1, 2, 1)).GetPixels());
 
-            Sprite full = Sprite.Create(sheet, new Rect(0, 0, 4, 1), new Vector2(0.5f, 0.5f));
+            Sprite row = Sprite.Create(sheet, new Rect(0, 1, 4, 1), new Vector2(0.5f, 0.5f));
+            foreach (Texture2D rowCut in new[] { row.ToTexture(), row.ToTexture(row.textureRect) })
+                Assert.Equal(new[] { White, White, Red, White }, rowCut.GetPixels());
+
+            Sprite full = Sprite.Create(sheet, new Rect(0, 0, 4, 2), new Vector2(0.5f, 0.5f));
             Assert.Same(sheet, full.ToTexture());
             Assert.Same(sheet, full.ToTexture(full.textureRect));
         }
