@@ -70,17 +70,15 @@ namespace BRAVEBEX.Functions
         }
         public static Texture2D Rotate180(this Texture2D texture2D)
         {
-            int newSizeX = texture2D.height;
-            int newSizeY = texture2D.width;
-            // The size stays width by height. The names newSizeX and newSizeY are only the swapped
-            // source height and width.
-            Texture2D rotatedTexture = new Texture2D(newSizeY, newSizeX, texture2D.format, false);
-            for (int i = 0; i < newSizeX; i++)
+            int height = texture2D.height;
+            int width = texture2D.width;
+            Texture2D rotatedTexture = new Texture2D(width, height, texture2D.format, false);
+            for (int i = 0; i < height; i++)
             {
-                for (int j = 0; j < newSizeY; j++)
+                for (int j = 0; j < width; j++)
                 {
                     // Both axes are mirrored: source (j, i) goes to (width-1-j, height-1-i).
-                    rotatedTexture.SetPixel(newSizeY - j - 1, newSizeX - i - 1, texture2D.GetPixel(j, i));
+                    rotatedTexture.SetPixel(width - j - 1, height - i - 1, texture2D.GetPixel(j, i));
                 }
             }
             rotatedTexture.Apply();
