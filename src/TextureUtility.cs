@@ -331,16 +331,15 @@ namespace BRAVEBEX.Functions
             const string pattern = @"((\w|-|_|\s)+/)*((\w|-|_|\s)+)(_)(\d+)$";
             var match = Regex.Match(name, pattern);
 
-            var GroupName = match.Groups[3].Value; //Crouch1
             // The text after the last underscore is removed, leaving the resource path that is
             // passed to Resources.LoadAll.
-            var spriteName = name.Remove(name.LastIndexOf('_'));//Assets/Graphics/Hadouken/Crouch1
+            var sheetPath = name.Remove(name.LastIndexOf('_'));//Assets/Graphics/Hadouken/Crouch1
             // This throws if the name does not end in an underscore followed by digits.
             var index = int.Parse(match.Groups[6].Value);
 
 
-            if (!dict.TryGetValue(name, out var sprites))
-                dict[name] = Resources.LoadAll<Sprite>(spriteName);
+            if (!dict.TryGetValue(name, out _))
+                dict[name] = Resources.LoadAll<Sprite>(sheetPath);
 
             // Throws if the index is past the number of sprites loaded from that path.
             return dict[name][index];
