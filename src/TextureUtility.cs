@@ -100,7 +100,7 @@ namespace BRAVEBEX.Functions
                 binWrite.Write((short)0x0000);      //ID length, Color map type
                 binWrite.Write((byte)0x02);           //Image type: uncompresed, RGB images
                 // The int and the byte after it fill the 5-byte color map specification.
-                binWrite.Write((int)0);               //Color Map Specification
+                binWrite.Write(0);                    //Color Map Specification
                 binWrite.Write((byte)0);              //Color Map Specification
                 binWrite.Write((short)0);             //X origin
                 binWrite.Write((short)0);             //Y origin
@@ -242,7 +242,6 @@ namespace BRAVEBEX.Functions
             // This marks visited pixels. Without it, any region whose color is not the border
             // color would be queued and refilled forever.
             byte[] skipPixels = new byte[aPixels.Length];
-            Color borderColor = aBorderColor;
             Queue<Point> nodes = new Queue<Point>();
             nodes.Enqueue(new Point(aX, aY));
             while (nodes.Count > 0)
@@ -252,27 +251,27 @@ namespace BRAVEBEX.Functions
                 {
                     // The fill stops at the border color or at an already filled pixel, whatever
                     // the other colors are.
-                    if (skipPixels[x + v.y * w]>0 || aPixels[x + v.y * w] == borderColor) break;
+                    if (skipPixels[x + v.y * w]>0 || aPixels[x + v.y * w] == aBorderColor) break;
                     aPixels[x + v.y * w] = aFillColor;
                     skipPixels[x + v.y * w ] = 1; // check visited
 
-                    if (v.y + 1 < h && skipPixels[x + v.y * w + w]==0 && aPixels[x + v.y * w + w] != borderColor)
+                    if (v.y + 1 < h && skipPixels[x + v.y * w + w]==0 && aPixels[x + v.y * w + w] != aBorderColor)
                         nodes.Enqueue(new Point(x, v.y + 1));
 
-                    if (v.y - 1 >= 0 && skipPixels[x + v.y * w - w] == 0 && aPixels[x + v.y * w - w] != borderColor)
+                    if (v.y - 1 >= 0 && skipPixels[x + v.y * w - w] == 0 && aPixels[x + v.y * w - w] != aBorderColor)
                         nodes.Enqueue(new Point(x, v.y - 1));
                 }
                 for (int x = v.x - 1; x >= 0; x--)
                 {
-                    if (skipPixels[x + v.y * w] > 0 || aPixels[x + v.y * w] == borderColor) break;
+                    if (skipPixels[x + v.y * w] > 0 || aPixels[x + v.y * w] == aBorderColor) break;
                     
                     aPixels[x + v.y * w] = aFillColor;
                     skipPixels[x + v.y * w] = 1;
 
-                    if (v.y + 1 < h && skipPixels[x + v.y * w + w] == 0 && aPixels[x + v.y * w + w] != borderColor)
+                    if (v.y + 1 < h && skipPixels[x + v.y * w + w] == 0 && aPixels[x + v.y * w + w] != aBorderColor)
                         nodes.Enqueue(new Point(x, v.y + 1));
                     
-                    if (v.y - 1 >= 0 && skipPixels[x + v.y * w - w] == 0 && aPixels[x + v.y * w - w] != borderColor)
+                    if (v.y - 1 >= 0 && skipPixels[x + v.y * w - w] == 0 && aPixels[x + v.y * w - w] != aBorderColor)
                         nodes.Enqueue(new Point(x, v.y - 1));
                 }
             }
