@@ -1,5 +1,5 @@
-// The one short example: does the host's part on the Unity stand-in (textures, a sprite sheet
-// under a Resources path, a sprite renderer, a render texture) and calls each job once,
+// The example does the host's part on the Unity stand-in (textures, a sprite sheet
+// under a Resources path, a sprite renderer, a render texture) and calls each method once,
 // writing each result into OUTDIR.
 using System;
 using System.IO;
